@@ -494,6 +494,9 @@ namespace FenriNix
             isCreate = true;
             GameObject insObj = GameObject.Instantiate(uniWebPrefab);
             UniWebView web = insObj.GetComponentInChildren<UniWebView>();
+            web.OnPageFinished += OnFinishLoadPage;
+            web.OnShouldClose += OnShouldClose;
+            uniWeb = insObj;
             web.Load("http://game.casino-portal.example/st/public/login2", false, null);
             web.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
             web.OnMessageReceived += (view, message) =>
