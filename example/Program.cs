@@ -62,7 +62,16 @@ public static class Program
         if (toggle != null)
             toggle.isOn = !toggle.isOn;
         else
-            target.GetComponent<Button>()?.onClick.Invoke();
+        {
+            try
+            {
+                target.GetComponent<Button>()?.onClick.Invoke();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.GetType().Name + ": " + e.Message);
+            }
+        }
     }
 
     static void Type(string[] words)
