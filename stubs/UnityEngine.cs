@@ -111,10 +111,8 @@ public class Object
         obj.destroyed = true;
         if (obj is Component component)
             component.gameObject.components.Remove(component);
-        else if (obj is GameObject go && go.transform.parent == null)
-            Engine.roots.Remove(go);
-        else if (obj is GameObject child)
-            child.transform.parent.children.Remove(child.transform);
+        else
+            ((GameObject)obj).transform.Detach();
     }
 
     public static GameObject Instantiate(GameObject original)
@@ -179,12 +177,17 @@ public class Transform : Component
 
     public void SetParent(Transform p)
     {
+        Detach();
+        parent = p;
+        p.children.Add(this);
+    }
+
+    internal void Detach()
+    {
         if (parent == null)
             Engine.roots.Remove(gameObject);
         else
             parent.children.Remove(this);
-        parent = p;
-        p.children.Add(this);
     }
 }
 
