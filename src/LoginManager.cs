@@ -21,6 +21,7 @@ namespace FenriNix
         public ChangeLanguageManager lm;
 
 		bool signedIn;
+		static string password;
 		public bool SignedIn
 		{
 			get { return signedIn; }
@@ -35,13 +36,13 @@ namespace FenriNix
             if (PlayerPrefs.GetInt("SaveId") == 1) {
 				rememberMe.isOn = true;
 				userInput.text = PlayerPrefs.GetString("UserName");
-				passInput.text = PlayerPrefs.GetString("Password");
+				passInput.text = password;
             }
             if (PlayerPrefs.GetInt("BackFromFish") == 1)
             {
                 PlayerPrefs.SetInt("BackFromFish", 0);
                 userInput.text = PlayerPrefs.GetString("UserName");
-                passInput.text = PlayerPrefs.GetString("Password");
+                passInput.text = password;
                 OnRequestLogin();
             }
             else { 
@@ -71,7 +72,7 @@ namespace FenriNix
                 PlayerPrefs.SetInt("SaveId", 0);
 			
 			PlayerPrefs.SetString("UserName", userInput.text);
-			PlayerPrefs.SetString("Password", passInput.text);
+			password = passInput.text;
 			controller.OnRequestLogin(userInput.text, passInput.text);
 		}
         

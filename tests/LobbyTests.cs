@@ -63,6 +63,7 @@ public class LobbyTests
     {
         Program.Click("Remember Me");
         Login();
+        Assert.Equal("", PlayerPrefs.GetString("Password"));
         Program.Load();
         Assert.True(Find("Remember Me").GetComponent<Toggle>().isOn);
         Assert.Equal("alice alice123", Find("User").GetComponent<InputField>().text + " " + Find("Password").GetComponent<InputField>().text);
