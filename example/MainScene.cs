@@ -105,6 +105,7 @@ public static class MainScene
             Game(lobby, "FishHunter", 1, "fish", GameType.arcade, serverUrl + "bundles/FishHunter", true),
             Game(lobby, "CrabKing", 2, "crab", GameType.arcade, serverUrl + "bundles/CrabKing", true),
             Game(lobby, "LiveBaccarat", 21, "20", GameType.live, "https://live.casino-portal.example/baccarat", false),
+            Game(lobby, "OceanKing", 32, "20", GameType.arcade, "", false),
             Game(lobby, "Roulette", 34, "20", GameType.table, "https://table.casino-portal.example/roulette", false),
             Game(lobby, "LiveCasino", 40, "20", GameType.live, "", false),
             Game(lobby, "GoldenDragon", 118, "20", GameType.slot, "goldendragon", false),

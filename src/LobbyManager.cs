@@ -540,7 +540,7 @@ namespace FenriNix
             }
             else if (game.gameId == 32)
             {
-                string url = "http://203.0.113.10:8480/fs/secure/game/h5oceanking3/index.html" + "?r=" + UnityEngine.Random.Range(0f, 1f) + "&gameToken=" + token;
+                string url = "https://203.0.113.10:8480/fs/secure/game/h5oceanking3/index.html" + "?r=" + UnityEngine.Random.Range(0f, 1f) + "&gameToken=" + token;
                 OpenInternalLink(url);
             }
             else if (game.gameId == 34)

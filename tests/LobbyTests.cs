@@ -115,7 +115,7 @@ public class LobbyTests
         Assert.Null(Find("Page 2"));
         Assert.Equal(-358f, Lobby.scrollObj.localPosition.x);
         Click("Slot");
-        Assert.Equal(7, Games().Length);
+        Assert.Equal(8, Games().Length);
         Lobby.PerformFilterPlayerNum((int)LobbyManager.GameType.live);
         Assert.Equal(new[] { "LiveBaccarat", "LiveCasino" }, Games());
     }
@@ -156,6 +156,7 @@ public class LobbyTests
         Assert.Matches(@"^https://live\.casino-portal\.example/baccarat\?token=\w{32}&type=live&mobile=1$", Open("LiveBaccarat"));
         Assert.Matches(@"^https://table\.casino-portal\.example/roulette\?r=[^&]+&loginToken=\w{32}$", Open("Roulette"));
         Assert.Matches(@"g=goldendragon&.*&u=P1001&t=\w{32}&.*&jpToken=\w{32}$", Open("GoldenDragon"));
+        Assert.StartsWith("https://203.0.113.10:8480/", Open("OceanKing"));
         Assert.Matches(@"^https://play\.provider\.example/launch\?game=253&code=20&token=\w{32}$", Open("LuckySpin"));
     }
 
