@@ -504,6 +504,7 @@ namespace FenriNix
                 if (message.Path.Equals("backlobby"))
                 {
                     GameObject.Destroy(web.gameObject);
+                    isCreate = false;
                 }
             };
         }
@@ -641,6 +642,7 @@ namespace FenriNix
         public bool OnShouldClose(UniWebView webView)
         {
             Destroy(uniWeb);
+            isCreate = false;
             return false;
         }
         
