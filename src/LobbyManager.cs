@@ -207,7 +207,6 @@ namespace FenriNix
                 int isHighlight = PlayerPrefs.GetInt("IsHightLight"); 
                 for (int i = 0; i < gameDetails.Length; i++)
                 {                    
-                    GameDetail id = gameDetails[i];
                     if (isHighlight == 1)
                     {
                         string identify = "HightlightGame" + gameDetails[i].gameId + gameDetails[i].gameCode + gameDetails[i].gameArr;
@@ -251,7 +250,6 @@ namespace FenriNix
             JSONNode data = JSON.Parse(txt);
             for(int i = 0; i < gameDetails.Length; i++)
 			{
-				GameDetail id = gameDetails[i];
                 if(data[gameDetails[i].name] != "1")
                 {
                     if(gameDetails[i].maintenanceMode != null)
@@ -278,7 +276,6 @@ namespace FenriNix
             int countGame = 0;
             for(int i = 0; i < gameDetails.Length; i++)
 			{
-				GameDetail id = gameDetails[i];
                 if(test == 1)
                 {
                     string identify = "HightlightGame" + gameDetails[i].gameId + gameDetails[i].gameCode + gameDetails[i].gameArr;
@@ -353,10 +350,9 @@ namespace FenriNix
         {
             for (int i = 0; i < gameDetails.Length; i++)
             {
-                if (gameDetails[i].gameId.ToString() == room.id && gameDetails[i].gameCode.ToString() == room.code)
+                if (gameDetails[i].gameId.ToString() == room.id && gameDetails[i].gameCode == room.code)
                 {
-                    float pct = ((100 - percent) / 100f);
-                    gameDetails[i].downloadImg.fillAmount = pct;
+                    gameDetails[i].downloadImg.fillAmount = (100 - percent) / 100f;
                 }
             }
         }
@@ -365,7 +361,7 @@ namespace FenriNix
         {
             for (int i = 0; i < gameDetails.Length; i++)
             {
-                if (gameDetails[i].gameId.ToString() == room.id && gameDetails[i].gameCode.ToString() == room.code)
+                if (gameDetails[i].gameId.ToString() == room.id && gameDetails[i].gameCode == room.code)
                 {
                     gameDetails[i].downloadImg.gameObject.SetActive(false);
                     gameDetails[i].downloadButton.SetActive(false);
@@ -591,7 +587,7 @@ namespace FenriNix
                     {
                         BundleRoomModel room = new BundleRoomModel();
                         room.id = game.gameId.ToString();
-                        room.code = game.gameCode.ToString();
+                        room.code = game.gameCode;
                         room.url = game.gameDownloadUrl;
                         room.scene = game.scene;
                         room.version = controller.GetVersion(game.name);

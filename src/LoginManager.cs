@@ -29,7 +29,7 @@ namespace FenriNix
 
 		void Start()
 		{
-            Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
             Screen.fullScreen = true;
             lm.SetLanguage(1);
 
