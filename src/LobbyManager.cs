@@ -143,7 +143,7 @@ namespace FenriNix
             }
         }
 
-        string name;
+        string playerName;
 
         public void GetBundleVersion(JSONNode node) {
         }
@@ -194,9 +194,9 @@ namespace FenriNix
 			}
             for (int i = 0; i < gameDetails.Length; i++)
             {
-                GameDetail id = gameDetails[i];
-                gameDetails[i].gameButton.onClick.AddListener(() => OnRequestGameToken(id));
-				gameDetails[i].highLightBtn.onClick.AddListener(() => OnClickHighLight(id));
+                GameDetail game = gameDetails[i];
+                gameDetails[i].gameButton.onClick.AddListener(() => OnRequestGameToken(game));
+				gameDetails[i].highLightBtn.onClick.AddListener(() => OnClickHighLight(game));
             }
             settingBtn.onClick.AddListener(() => OnOffSettingPage());
             suggestionBtn.onClick.AddListener(() => OnOffSuggestionPanel());
@@ -240,9 +240,9 @@ namespace FenriNix
         }
 
         public void LoadGame(int i) {
-            GameDetail id = gameDetails[i];
-            OnRequestGameToken(id);
-			OnClickHighLight(id);
+            GameDetail game = gameDetails[i];
+            OnRequestGameToken(game);
+			OnClickHighLight(game);
         }
 
 		public void UpdateAllGameThumnail(string txt)
@@ -422,10 +422,10 @@ namespace FenriNix
         public GameObject highLightMessage;
 		public void OnSuccessReceiveLobbyInfo(string _name, double credit1)
 		{
-			name = _name;
+			playerName = _name;
 			if (nameTxt != null)
 			{
-				nameTxt.text = name;
+				nameTxt.text = playerName;
 			}
 			if (credit1Txt != null)
 			{
@@ -646,30 +646,30 @@ namespace FenriNix
         public bool loadLocal;
         public enum IconType { Big, Small}
 
-		int selectedId;
-		public void FilterAllGame(int gameId)
+		int selectedFilter;
+		public void FilterAllGame(int filter)
 		{
-			if (selectedId == gameId)
+			if (selectedFilter == filter)
 			{
-				selectedId = 0;
+				selectedFilter = 0;
 			}
 			else
 			{
-				selectedId = gameId;
+				selectedFilter = filter;
 			}
-			if (selectedId == 0)
+			if (selectedFilter == 0)
 			{
 				PlayerPrefs.SetInt("IsHightLight", 0);
 			}
-			PerformFilter(selectedId);
+			PerformFilter(selectedFilter);
 		}
 
-		public void PerformFilter(int gameId)
+		public void PerformFilter(int filter)
 		{
             for (int i = 0; i < gameDetails.Length; i++)
 			{
 				var gameType = (int)gameDetails[i].gameType;
-				if ((gameType + 1) == gameId ||gameId == 0)
+				if ((gameType + 1) == filter ||filter == 0)
 				{
 					gameDetails[i].gameButton.gameObject.SetActive(true);
 				}
@@ -681,19 +681,19 @@ namespace FenriNix
 
             LeanTween.delayedCall(gameObject, 0.05f, () => 
 			{
-				if (gameId == 1)
+				if (filter == 1)
 				{
 					scrollObj.localPosition = new Vector3(-358f, scrollObj.localPosition.y, 0);
 				}
-				else if (gameId == 2)
+				else if (filter == 2)
 				{
 					scrollObj.localPosition = new Vector3(-184f, scrollObj.localPosition.y, 0);
 				}
-				else if (gameId == 3)
+				else if (filter == 3)
 				{
 					scrollObj.localPosition = new Vector3(-267f, scrollObj.localPosition.y, 0);
 				}
-                else if (gameId == 4)
+                else if (filter == 4)
 				{
 					scrollObj.localPosition = new Vector3(0f, scrollObj.localPosition.y, 0);
 				}
@@ -805,22 +805,22 @@ namespace FenriNix
             if (iconType == type) return;
             iconType = type;
 
-            var grip = scrollObj.GetComponent<GridLayoutGroup>();
+            var grid = scrollObj.GetComponent<GridLayoutGroup>();
 
             switch (type)
             {
                 case IconType.Big:
-                    grip.cellSize = new Vector2(270f, 380f);
-                    if (grip.constraint == GridLayoutGroup.Constraint.FixedRowCount)
+                    grid.cellSize = new Vector2(270f, 380f);
+                    if (grid.constraint == GridLayoutGroup.Constraint.FixedRowCount)
                     {
-                        grip.constraintCount = 1;
+                        grid.constraintCount = 1;
                     }
                     break;
                 case IconType.Small:
-                    grip.cellSize = new Vector2(230f, 220f);
-                    if (grip.constraint == GridLayoutGroup.Constraint.FixedRowCount)
+                    grid.cellSize = new Vector2(230f, 220f);
+                    if (grid.constraint == GridLayoutGroup.Constraint.FixedRowCount)
                     {
-                        grip.constraintCount = 2;
+                        grid.constraintCount = 2;
                     }
                     break;
             }
